@@ -1,0 +1,139 @@
+namespace ApiCore.Tools;
+
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Configuration.UserSecrets;
+using Xunit;
+
+public static class StopwatchExtension
+{
+    /// <summary>
+    /// The prefix holds the elapsed time and a two-wide managed thread id.
+    /// </summary>
+    public static string ToPrefix(this Stopwatch sw) => $"{sw.Elapsed:hh\\:mm\\:ss} {Environment.CurrentManagedThreadId,2} ";
+
+    public static void WriteLine(this Stopwatch sw, string msg) => Console.WriteLine(sw.ToPrefix() + msg);
+}
+
+public class DeployWeb
+{
+    [Fact(DisplayName = "Deploy")]
+    [Trait("Name", "Deploy")]
+    public void DeployToWebServer()
+    {
+        var sw = Stopwatch.StartNew();
+        sw.WriteLine($"{nameof(DeployWeb)}.{nameof(DeployToWebServer)} started...");
+
+        var assembly = Assembly.GetExecutingAssembly();
+        assembly
+            .GetCustomAttributes(typeof(AssemblyMetadataAttribute), false)
+            .ToList()
+            .ForEach(x =>
+            {
+                var item = (AssemblyMetadataAttribute)x;
+                Console.WriteLine($"{item.Key}: {item.Value}");
+            });
+
+        var directory = Path.GetDirectoryName(assembly.Location)
+            ?? throw new ArgumentNullException("directory");
+
+        var configuration = new ConfigurationBuilder()
+            .AddUserSecrets(assembly, true)
+            .Build();
+
+        var host = configuration["Host"]
+            ?? throw new ArgumentNullException("host");
+        var username = configuration["Username"]
+            ?? throw new ArgumentNullException("username");
+        var password = configuration["Password"]
+            ?? throw new ArgumentNullException("password");
+        var publicHost = configuration["PublicHost"]
+            ?? throw new ArgumentNullException("publicHost");
+
+        sw.WriteLine("Kill app to enable file deployment...");
+        var deployed = new FtpCmd(host, username, password)
+            .Status()
+            .Where(ps => !ps.Name.EndsWith("-start"))
+            .Any(ps => ps.CmdLine.Contains(publicHost))
+            .Should().BeFalse();
+        var status = new FtpCmd(host, username, password).Kill(publicHost);
+        status.Where(s => s.Arg0 != "-start")
+            .Select(p => $"{p.CommandLine}: {p.Stdout}{p.ExitCode}")
+            .Aggregate(
+                (work, file) => work + Environment.NewLine + file)
+            .Should().BeNullOrEmpty();
+
+        sw.WriteLine($"Start file deployment from {directory}");
+
+        // Explicit TLS is set on this client only; the verifying client that counts files
+        // afterwards connects with default settings.
+        new FluentFTP.FtpClient(host, username, password)
+        {
+            EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit
+        }
+            .Also(it => it.Connect())
+            .GetListing("/", FluentFTP.FtpListOption.Recursive)
+            .Select(file => file.FullName)
+            .Should().BeNullOrEmpty();
+
+        sw.WriteLine($"Start FTP transfer from {directory}");
+        string[] publishFiles = Directory.GetFiles(directory);
+
+        // Short pause before the first upload, giving the remote host time to release the files
+        // once the app has been killed.
+        Thread.Sleep(1000);
+        while (true)
+            try
+            {
+                FileSystem.Upload(host, username, password, directory, [.. publishFiles]);
+                sw.WriteLine($"{publishFiles.Length} files transferred.");
+                break;
+            }
+            catch (Exception exec)
+            {
+                // Only authentication failures wrapped as the inner exception are retried, with no
+                // upper limit; every other error ends the test at once.
+                if (exec.InnerException is not FluentFTP.FtpAuthenticationException)
+                    throw;
+
+                sw.WriteLine($"Retry {exec.Message}: {exec.InnerException.Message}");
+                Thread.Sleep(5000);
+            }
+
+        // The remote count is taken from a recursive listing of the root, so it matches only
+        // because publishFiles holds the top-level files alone and the root was empty beforehand.
+        publishFiles.Length.Should().Be(new FluentFTP.FtpClient(host, username, password)
+            .Also(it => it.Connect())
+            .GetListing("/", FluentFTP.FtpListOption.Recursive)
+            .Select(file => file.FullName)
+            .Count());
+
+        Thread.Sleep(1000);
+        sw.WriteLine($"Files: {publishFiles.Length} checked.");
+
+        sw.WriteLine("Start app and TLS proxy...");
+        status = new FtpCmd(host, username, password).Start();
+
+        // Each entry is followed by an empty string, leaving a blank line between process reports;
+        // a zero exit code is left out.
+        var processLines = status
+            .SelectMany(other => new[]
+            {
+                $"{other.Arg0}: Stdout: {other.Stdout}{(other.ExitCode == 0 ? string.Empty : other.ExitCode.ToString())}",
+                string.Empty
+            })
+            .Aggregate((work, file) => work + Environment.NewLine + file);
+        if (!processLines.IsNullOrEmpty())
+            sw.WriteLine(processLines);
+        status.Select(p => $"{p.CommandLine}: {p.Stdout}{p.ExitCode}")
+            .Aggregate(
+                (work, file) => work + Environment.NewLine + file).Should().BeNullOrEmpty();
+
+        sw.WriteLine($"{nameof(DeployWeb)}.{nameof(DeployToWebServer)} done.");
+    }
+}
