@@ -23,7 +23,8 @@ public static partial class SecretManagerConfigurationExtensions
         }.Build();
 
         // Fetch the secret manager name 
-        var name = new SecretVersionName("", "", secretName, "");
+        var projectId = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(credentialFilePath))["project_id"];
+        var name = new SecretVersionName(projectId, secretName, "latest");
 
         AccessSecretVersionResponse result;
         

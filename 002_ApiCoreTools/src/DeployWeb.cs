@@ -1,4 +1,4 @@
-namespace ApiCore.Tools;
+namespace ApiCore.Deploy.UploadToWeb;
 
 using System;
 using System.Diagnostics;
@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Threading;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Configuration.UserSecrets;
-using Xunit;
 
 public static class StopwatchExtension
 {
@@ -20,14 +19,12 @@ public static class StopwatchExtension
     public static void WriteLine(this Stopwatch sw, string msg) => Console.WriteLine(sw.ToPrefix() + msg);
 }
 
-public class DeployWeb
+public static class DeployFtpService
 {
-    [Fact(DisplayName = "Deploy")]
-    [Trait("Name", "Deploy")]
-    public void DeployToWebServer()
+    public static void Deploy()
     {
         var sw = Stopwatch.StartNew();
-        sw.WriteLine($"{nameof(DeployWeb)}.{nameof(DeployToWebServer)} started...");
+        sw.WriteLine($"{nameof(DeployFtpService)}.{nameof(Deploy)} started...");
 
         var assembly = Assembly.GetExecutingAssembly();
         assembly
@@ -64,7 +61,7 @@ public class DeployWeb
         var status = new FtpCmd(host, username, password).Kill(publicHost);
         status.Where(s => s.Arg0 != "-start")
             .Select(p => $"{p.CommandLine}: {p.Stdout}{p.ExitCode}")
-            .Aggregate(
+            .Aggregate(string.Empty,
                 (work, file) => work + Environment.NewLine + file)
             .Should().BeNullOrEmpty();
 
@@ -127,13 +124,13 @@ public class DeployWeb
                 $"{other.Arg0}: Stdout: {other.Stdout}{(other.ExitCode == 0 ? string.Empty : other.ExitCode.ToString())}",
                 string.Empty
             })
-            .Aggregate((work, file) => work + Environment.NewLine + file);
+            .Aggregate(string.Empty, (work, file) => work + Environment.NewLine + file);
         if (!processLines.IsNullOrEmpty())
             sw.WriteLine(processLines);
         status.Select(p => $"{p.CommandLine}: {p.Stdout}{p.ExitCode}")
-            .Aggregate(
+            .Aggregate(string.Empty,
                 (work, file) => work + Environment.NewLine + file).Should().BeNullOrEmpty();
 
-        sw.WriteLine($"{nameof(DeployWeb)}.{nameof(DeployToWebServer)} done.");
+        sw.WriteLine($"{nameof(DeployFtpService)}.{nameof(Deploy)} done.");
     }
 }

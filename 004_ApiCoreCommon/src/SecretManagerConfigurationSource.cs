@@ -7,19 +7,12 @@ using Newtonsoft.Json;
 
 namespace ApiCore.Common
 {
-    public static class SecretManagerConfigurationExtensions
+    public static partial class SecretManagerConfigurationExtensions
     {
-        public static IConfigurationBuilder AddGoogleSecretsManager<T>(
-     this IConfigurationBuilder configurationBuilder, string credentialFilePath, string secretName)
-        {
-            if (configurationBuilder == null)
-            {
-                throw new ArgumentNullException(nameof(configurationBuilder));
-            }
-
-            configurationBuilder.Add(new SecretManagerConfigurationSource(credentialFilePath, secretName));
-            return configurationBuilder;
-        }
+        /// <summary>
+        /// Serializes the instance as JSON, which JsonConfigurationParser flattens into pairs.
+        /// </summary>
+        private static string FlattenJson<T>(T instance) => JsonConvert.SerializeObject(instance);
     }
 
     public class SecretManagerConfigurationSource : IConfigurationSource

@@ -1,0 +1,23 @@
+using System.Net.Http.Json;
+using ApiCore.Web;
+using ApiCore.Web.Controllers;
+using ApiCore.Web.Models;
+using Microsoft.AspNetCore.Mvc.Testing;
+
+namespace ApiCore.Tests;
+
+public class WebAppTests
+{
+    [Fact]
+    public async Task AnswersTheDeploymentTimeAndReadsAppSettings()
+    {
+        using var factory = new WebApplicationFactory<Startup>();
+
+        var time = await factory.CreateClient().GetFromJsonAsync<DateTime>("/DeploymentInfo");
+
+        time.Should().Be(DeploymentInfoController.DeploymentTime.Value);
+        // appsettings.Development.json holds the key blank; a key the app lacks gives null.
+        AppSettings.Instance.GoogleMapsApiKey.Should().BeEmpty();
+        AppSettings.Instance["Missing"].Should().BeNull();
+    }
+}
