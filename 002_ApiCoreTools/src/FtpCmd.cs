@@ -9,7 +9,7 @@ namespace ApiCore.Deploy.UploadToWeb;
 /// </summary>
 public class FtpCmd(string host, string username, string password)
 {
-    public record Item(string Name, string CmdLine, string Arg0, string CommandLine, string Stdout, int ExitCode);
+    public record Item(string Name, string CmdLine, string Arg0, string CommandLine, string Stdout, int? ExitCode);
 
     /// <summary>
     /// The processes the host runs.
