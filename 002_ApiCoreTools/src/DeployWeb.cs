@@ -67,16 +67,16 @@ public static class DeployFtpService
 
         sw.WriteLine($"Start file deployment from {directory}");
 
-        // Explicit TLS is set on this client only; the verifying client that counts files
-        // afterwards connects with default settings.
-        new FluentFTP.FtpClient(host, username, password)
+        // Each client logs in over explicit TLS.
+        using (var client = new FluentFTP.FtpClient(host, username, password)
         {
             EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit
-        }
-            .Also(it => it.Connect())
-            .GetListing("/", FluentFTP.FtpListOption.Recursive)
-            .Select(file => file.FullName)
-            .Should().BeNullOrEmpty();
+        })
+            client
+                .Also(it => it.Connect())
+                .GetListing("/", FluentFTP.FtpListOption.Recursive)
+                .Select(file => file.FullName)
+                .Should().BeNullOrEmpty();
 
         sw.WriteLine($"Start FTP transfer from {directory}");
         string[] publishFiles = Directory.GetFiles(directory);
@@ -104,11 +104,15 @@ public static class DeployFtpService
 
         // The remote count is taken from a recursive listing of the root, so it matches only
         // because publishFiles holds the top-level files alone and the root was empty beforehand.
-        publishFiles.Length.Should().Be(new FluentFTP.FtpClient(host, username, password)
-            .Also(it => it.Connect())
-            .GetListing("/", FluentFTP.FtpListOption.Recursive)
-            .Select(file => file.FullName)
-            .Count());
+        using (var client = new FluentFTP.FtpClient(host, username, password)
+        {
+            EncryptionMode = FluentFTP.FtpEncryptionMode.Explicit
+        })
+            publishFiles.Length.Should().Be(client
+                .Also(it => it.Connect())
+                .GetListing("/", FluentFTP.FtpListOption.Recursive)
+                .Select(file => file.FullName)
+                .Count());
 
         Thread.Sleep(1000);
         sw.WriteLine($"Files: {publishFiles.Length} checked.");

@@ -10,7 +10,7 @@ public static class FileSystem
     /// </summary>
     public static void Upload(string host, string username, string password, string directory, string[] files)
     {
-        using var client = new FtpClient(host, username, password);
+        using var client = new FtpClient(host, username, password) { EncryptionMode = FtpEncryptionMode.Explicit };
         foreach (var file in files)
             client.UploadFile(file, Path.GetRelativePath(directory, file).Replace('\\', '/'), FtpRemoteExists.Overwrite, true);
     }

@@ -28,7 +28,7 @@ public class FtpCmd(string host, string username, string password)
 
     private List<Item> Site(string command)
     {
-        using var client = new FtpClient(host, username, password);
+        using var client = new FtpClient(host, username, password) { EncryptionMode = FtpEncryptionMode.Explicit };
         client.Connect();
         var reply = client.Execute($"SITE {command}");
         if (!reply.Success)

@@ -1,5 +1,6 @@
 using ApiCore.Web;
 using ApiCore.Web.Controllers;
+using Microsoft.Extensions.Configuration.Json;
 
 Console.WriteLine($"Starting app at {DeploymentInfoController.DeploymentTime.Value}");
 
@@ -16,6 +17,12 @@ Host.CreateDefaultBuilder(args)
 		{
 			config.AddJsonFile("appsettings.json", optional: false, reloadOnChange: true);
 		}
+
+		// The file takes the place of the default builder's source for it, so the environment-specific
+		// file, user secrets, environment variables and arguments still override it.
+		var file = (JsonConfigurationSource)config.Sources[^1];
+		config.Sources.RemoveAt(config.Sources.Count - 1);
+		config.Sources[config.Sources.IndexOf(config.Sources.First(s => (s as JsonConfigurationSource)?.Path == file.Path))] = file;
 	})
 	.ConfigureWebHostDefaults(webBuilder =>
 	{ 

@@ -1,6 +1,6 @@
 #!/usr/bin/python3
 """Stand-in for the web host, which can't be had here: an FTP server on localhost:21 with explicit
-TLS offered, whose SITE PS, SITE KILL <text> and SITE START list, stop and start what it runs.
+TLS required, whose SITE PS, SITE KILL <text> and SITE START list, stop and start what it runs.
 START moves the uploaded files out of the FTP root into SITE and runs COMMAND there.
 Each reply line is a JSON item; KILL and START report only what went wrong.
 Usage: ftphost.py CERT KEY ROOT SITE USER PASSWORD COMMAND..."""
@@ -21,6 +21,7 @@ def report(name, process, output):
 
 class Handler(TLS_FTPHandler):
     certfile, keyfile = cert, key
+    tls_control_required = True
     proto_cmds = dict(TLS_FTPHandler.proto_cmds, **{
         'SITE ' + name: dict(perm=None, auth=True, arg=arg, help='Syntax: SITE ' + name)
         for name, arg in (('PS', False), ('KILL', True), ('START', False))})

@@ -11,6 +11,7 @@ public class WebAppTests
     [Fact]
     public async Task AnswersTheDeploymentTimeAndReadsAppSettings()
     {
+        Environment.SetEnvironmentVariable("AppSettings__IpGeoLocationApiKey", "from-environment");
         using var factory = new WebApplicationFactory<Startup>();
 
         var time = await factory.CreateClient().GetFromJsonAsync<DateTime>("/DeploymentInfo");
@@ -19,5 +20,7 @@ public class WebAppTests
         // appsettings.Development.json holds the key blank; a key the app lacks gives null.
         AppSettings.Instance.GoogleMapsApiKey.Should().BeEmpty();
         AppSettings.Instance["Missing"].Should().BeNull();
+        // An environment variable overrides the settings file.
+        AppSettings.Instance.IpGeoLocationApiKey.Should().Be("from-environment");
     }
 }
