@@ -53,7 +53,7 @@ public static class DeployFtpService
             ?? throw new ArgumentNullException("publicHost");
 
         sw.WriteLine("Kill app to enable file deployment...");
-        var deployed = new FtpCmd(host, username, password)
+        new FtpCmd(host, username, password)
             .Status()
             .Where(ps => !ps.Name.EndsWith("-start"))
             .Any(ps => ps.CmdLine.Contains(publicHost))
@@ -62,7 +62,7 @@ public static class DeployFtpService
         status.Where(s => s.Arg0 != "-start")
             .Select(p => $"{p.CommandLine}: {p.Stdout}{p.ExitCode}")
             .Aggregate(string.Empty,
-                (work, file) => work + Environment.NewLine + file)
+                (report, line) => report + Environment.NewLine + line)
             .Should().BeNullOrEmpty();
 
         sw.WriteLine($"Start file deployment from {directory}");
@@ -87,18 +87,18 @@ public static class DeployFtpService
         while (true)
             try
             {
-                FileSystem.Upload(host, username, password, directory, [.. publishFiles]);
+                FileSystem.Upload(host, username, password, directory, publishFiles);
                 sw.WriteLine($"{publishFiles.Length} files transferred.");
                 break;
             }
-            catch (Exception exec)
+            catch (Exception exception)
             {
                 // Only authentication failures wrapped as the inner exception are retried, with no
                 // upper limit; every other error ends the test at once.
-                if (exec.InnerException is not FluentFTP.FtpAuthenticationException)
+                if (exception.InnerException is not FluentFTP.FtpAuthenticationException)
                     throw;
 
-                sw.WriteLine($"Retry {exec.Message}: {exec.InnerException.Message}");
+                sw.WriteLine($"Retry {exception.Message}: {exception.InnerException.Message}");
                 Thread.Sleep(5000);
             }
 
@@ -123,17 +123,17 @@ public static class DeployFtpService
         // Each entry is followed by an empty string, leaving a blank line between process reports;
         // a zero exit code is left out.
         var processLines = status
-            .SelectMany(other => new[]
+            .SelectMany(process => new[]
             {
-                $"{other.Arg0}: Stdout: {other.Stdout}{(other.ExitCode == 0 ? string.Empty : other.ExitCode.ToString())}",
+                $"{process.Arg0}: Stdout: {process.Stdout}{(process.ExitCode == 0 ? string.Empty : process.ExitCode.ToString())}",
                 string.Empty
             })
-            .Aggregate(string.Empty, (work, file) => work + Environment.NewLine + file);
+            .Aggregate(string.Empty, (report, line) => report + Environment.NewLine + line);
         if (!processLines.IsNullOrEmpty())
             sw.WriteLine(processLines);
         status.Select(p => $"{p.CommandLine}: {p.Stdout}{p.ExitCode}")
             .Aggregate(string.Empty,
-                (work, file) => work + Environment.NewLine + file).Should().BeNullOrEmpty();
+                (report, line) => report + Environment.NewLine + line).Should().BeNullOrEmpty();
 
         sw.WriteLine($"{nameof(DeployFtpService)}.{nameof(Deploy)} done.");
     }

@@ -10,8 +10,7 @@ public static class StopwatchExtension
         // Running stopwatches give whole milliseconds, stopped ones fractional; "n0" rounds either
         // way with culture separators, so 1234.6 prints "(1,235 ms)".
         var ms = sw.IsRunning ? sw.ElapsedMilliseconds : sw.Elapsed.TotalMilliseconds;
-        var prefixStr = $"({ms:n0} ms)";
-        return prefixStr;
+        return $"({ms:n0} ms)";
     }
 
     public static void WriteLine(this Stopwatch sw, string msg)

@@ -75,11 +75,11 @@ public class SecretManagerConfigurationProvider : ConfigurationProvider
         {
             return;
         }
-        var secretVersion = _client.GetSecret(new SecretName(_projectId, secretName));
+        var secret = _client.GetSecret(new SecretName(_projectId, secretName));
         // The "latest" alias always resolves to the newest version of the secret.
-        var version = new SecretVersionName(secretVersion.SecretName.ProjectId, secretVersion.SecretName.SecretId, "latest");
-        var secreatValue = _client.AccessSecretVersion(version);
-        var payload = secreatValue.Payload.Data.ToStringUtf8();
+        var version = new SecretVersionName(secret.SecretName.ProjectId, secret.SecretName.SecretId, "latest");
+        var secretValue = _client.AccessSecretVersion(version);
+        var payload = secretValue.Payload.Data.ToStringUtf8();
         // The payload must be a flat JSON object. A null payload yields an empty map and sets
         // nothing.
         var valueMap =
